@@ -1,0 +1,159 @@
+using UnityEngine;
+using Assets.Scripts.Framework.Bridge;
+using Assets.Scripts.Framework.Services;
+using Assets.Scripts.Game.Component.Grid;
+using Assets.Scripts.Game.Component.MBus;
+using Event = Assets.Scripts.Game.Component.MBus.Event;
+
+namespace Assets.Scripts.Game.Component.Blocks
+{
+    public class Block : MonoBehaviour
+    {
+        private static readonly GameObject staticRoot = new GameObject("StaticBlockRoot");
+        private BlockRenderer _blockRenderer;
+        private GridBlock _parent;
+        private GridBlock _parentCandidate;
+        private int _parentX;
+        private int _parentY;
+        private Type _type;
+
+        public static Block NewBlock(Type type, Transform parent, Vector3 pos, int x, int y)
+        {
+            var go = new GameObject("Block");
+            Block block = go.AddComponent<Block>();
+            go.transform.position = pos;
+            block.SetPositionInParent(x, y);
+            block._type = type;
+            block.SetComponents();
+
+            if (parent != null)
+            {
+                go.transform.parent = parent.transform;
+            }
+
+            return block;
+        }
+
+        public void SetPositionInParent(int x, int y)
+        {
+            _parentX = x;
+            _parentY = y;
+        }
+
+        public int GetSortingIndex()
+        {
+            return _parentX + _parentY;
+        }
+
+        public void SetDrag(bool isDragging)
+        {
+            _blockRenderer.SetDrag(isDragging);
+        }
+
+        public Vector3 GetPosition()
+        {
+            return gameObject.transform.position;
+        }
+
+        public int GetX()
+        {
+            return _parentX;
+        }
+
+        public int GetY()
+        {
+            return _parentY;
+        }
+
+        private Board GetBoard()
+        {
+            return GetGridBlock().GetGrid().GetBoard();
+        }
+
+        private MessageBus GetMessageBus()
+        {
+            return GetBoard().GetMessageBus();
+        }
+
+        private GridBlock GetGridBlock()
+        {
+            return _parent;
+        }
+
+        private void SetComponents()
+        {
+            if (_blockRenderer != null)
+            {
+                _blockRenderer.Destroy();
+                _blockRenderer = null;
+            }
+
+            _blockRenderer = new BlockRenderer(this, _type);
+            _blockRenderer.SetSortingOrder(_parentX + _parentY);
+        }
+
+        public void Hit()
+        {
+            PublishEvent(Topic.BlockHit);
+            _blockRenderer.Hit();
+            Kill();
+        }
+
+        private void Kill()
+        {
+            if (_parent != null)
+            {
+                _parent.RemoveBlock(this);
+            }
+            PublishEvent(Topic.BlockKill);
+            _blockRenderer.DetachAndKill(GetDelay());
+        }
+
+        public void Destroy()
+        {
+            _blockRenderer.Destroy();
+            Destroy(gameObject);
+        }
+
+        private float GetDelay()
+        {
+            return GetGridBlock().GetDistanceToEvent()/30f;
+        }
+
+
+        public void SetParentCandidate(GridBlock candidate)
+        {
+            _parentCandidate = candidate;
+        }
+
+        public void LockPieceOnCandidate(bool userPlaced = true)
+        {
+            _parent = _parentCandidate;
+            gameObject.transform.parent = _parent.gameObject.transform;
+            _parent.AddBlock(this);
+            _blockRenderer.SetDrag(false);
+            if (userPlaced)
+            {
+                Vector3 deltaPos = gameObject.transform.position - _parent.transform.position;
+                LeanTween.move(gameObject, gameObject.transform.position - deltaPos, 0.2f).setEase(LeanTweenType.easeOutExpo);
+                PublishEvent(Topic.BlockPlace);
+            }
+            else
+            {
+                gameObject.transform.localPosition = Vector3.zero;
+            }
+            StaticBatchingUtility.Combine(new[] {gameObject}, staticRoot);
+
+        }
+
+        private void PublishEvent(Topic topic)
+        {
+            GetMessageBus().Publish(new Event(topic, this));
+        }
+
+        public Type GetBlockType()
+        {
+            return _type;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+
+namespace Assets.Scripts.Game.Component.MBus
+{
+	public class MessageBus
+	{
+		private readonly Dictionary<Topic, List<Subscriber>> _subscribers;
+		public MessageBus()
+		{
+			_subscribers = new Dictionary<Topic, List<Subscriber>>();
+			foreach (Topic topicKey in Enum.GetValues(typeof(Topic)))
+			{
+				_subscribers.Add(topicKey, new List<Subscriber>());
+			}
+		}
+		public void Subscribe(Topic topic, Subscriber subscriber)
+		{
+			_subscribers[topic].Add(subscriber);
+		}
+		public void Unsubscribe(Topic topic, Subscriber subscriber)
+		{
+			_subscribers[topic].Remove(subscriber);
+		}
+		public void Publish(Event anEvent)
+		{
+			foreach (Subscriber subscriber in _subscribers[anEvent.Topic])
+			{
+				subscriber.OnEvent(anEvent);
+			}
+		}
+	}
+}

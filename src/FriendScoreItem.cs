@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class FriendScoreItem : MonoBehaviour
+{
+    public Text NameLabel; //Name
+    public Image Picture; //Picture
+    private long score;
+    public Text ScoreLabel;
+
+    //Friend Score Item Show
+    public void init(string name, string score, Texture2D texture)
+    {
+        Picture.gameObject.SetActive(false);
+        if (texture != null)
+        {
+            var width = texture.width;
+            Picture.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(1, 1));
+            Picture.gameObject.SetActive(true);
+        }
+
+        ScoreLabel.text = name;
+        NameLabel.text = score;
+    }
+
+    //Get Score
+    public long GetScore()
+    {
+        return score;
+    }
+
+    //Set Picture
+    public void SetPicture(Texture2D texture)
+    {
+        if (Picture == null || Picture.gameObject == null)
+        {
+            return;
+        }
+
+        if (texture != null)
+        {
+            Picture.gameObject.SetActive(true);
+            Picture.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(1, 1));
+        }
+        else
+        {
+            Picture.gameObject.SetActive(false);
+        }
+    }
+}
