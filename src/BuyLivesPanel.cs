@@ -115,7 +115,7 @@ public class BuyLivesPanel : PopupRoot
         }
 
         Container.gameObject.SetActive(true);
-		Show(ButtonsContainer.gameObject);
+		Show(ButtonsContainer.gameObject, false);
 	}
 
 	public void Hide()

@@ -18,8 +18,8 @@ public class FriendScoreItem : MonoBehaviour
             Picture.gameObject.SetActive(true);
         }
 
-        ScoreLabel.text = name;
-        NameLabel.text = score;
+        NameLabel.text = name;
+        ScoreLabel.text = score;
     }
 
     //Get Score

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Framework.Services;
+using AudioService = Assets.Scripts.Framework.Services.AudioService;
 using Assets.Scripts.Framework.Bridge;
 using System.Collections.Generic;
 using Assets.Scripts.Framework.Util;
@@ -273,6 +274,7 @@ public class GameOverPanel : PopupRoot {
     public enum GameOverPanelType
     {
         OVER,
-        PAUSE
+        PAUSE,
+        LIVES
     }
 }

@@ -1,7 +1,6 @@
 using GooglePlayGames;
 using UnityEngine;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine.SocialPlatforms;
 using Assets.Scripts.Framework.Services;
 

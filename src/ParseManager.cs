@@ -1,6 +1,7 @@
 using UnityEngine;
 using Parse;
 using System;
+using System.Threading.Tasks;
 using Assets.Scripts.Framework.Services;
 
 public class ParseManager : MonoBehaviour
@@ -126,6 +127,6 @@ public class ParseManager : MonoBehaviour
 
                 ParseAnalytics.TrackAppOpenedAsync();
 
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
     }
 }

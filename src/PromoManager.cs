@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Facebook.Unity;
 using Services = Assets.Scripts.Framework.Services;
 
 public class PromoManager : PopupRoot
@@ -64,7 +63,7 @@ public class PromoManager : PopupRoot
         }
         set
         {
-            Services.ServiceLocator.GetDB().GetString(DB_KEY_LAST_WELCOME_MESSAGE, value);
+            Services.ServiceLocator.GetDB().SetString(DB_KEY_LAST_WELCOME_MESSAGE, value);
         }
     }
 
@@ -76,7 +75,7 @@ public class PromoManager : PopupRoot
         }
         set
         {
-            Services.ServiceLocator.GetDB().GetString(DB_KEY_IOS_URL, value);
+            Services.ServiceLocator.GetDB().SetString(DB_KEY_IOS_URL, value);
         }
     }
 
@@ -88,7 +87,7 @@ public class PromoManager : PopupRoot
         }
         set
         {
-            Services.ServiceLocator.GetDB().GetString(DB_KEY_ANDROID_URL, value);
+            Services.ServiceLocator.GetDB().SetString(DB_KEY_ANDROID_URL, value);
         }
     }
 
@@ -100,7 +99,7 @@ public class PromoManager : PopupRoot
         }
         set
         {
-            Services.ServiceLocator.GetDB().GetString(DB_KEY_ICON_URL, value);
+            Services.ServiceLocator.GetDB().SetString(DB_KEY_ICON_URL, value);
         }
     }
 
@@ -112,7 +111,7 @@ public class PromoManager : PopupRoot
         }
         set
         {
-            Services.ServiceLocator.GetDB().GetString(DB_KEY_PICTURE_URL, value);
+            Services.ServiceLocator.GetDB().SetString(DB_KEY_PICTURE_URL, value);
         }
     }
 

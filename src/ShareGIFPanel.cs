@@ -86,6 +86,7 @@ public class ShareGifPanel : PopupRoot
         
         if (Generating)
         {
+            StartCoroutine(TenTenReplay.CancelRecording());
             ClearCache();
         }
 
@@ -151,6 +152,19 @@ public class ShareGifPanel : PopupRoot
         Cache = new List<Texture2D>();
 
         Preview.texture = null;
+
+        StartCoroutine(TenTenReplay.RecordGIF(progress => PercentageText.text = (int)progress + "%", (index, texture, last) => Preview.texture = texture, (error, path) =>
+        {
+            Generating = false;
+            if (error)
+                return;
+
+            Cache = new List<Texture2D>(TenTenReplay.GetFrames());
+            Generated = true;
+            Path = path;
+            SetButtonsEnabled(true);
+            PlayPreview();
+        }));
     }
 
     public void Show()

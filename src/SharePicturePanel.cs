@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Framework.GameObjects;
 using Assets.Scripts.Framework.Util;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Data;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System;
 using UnityEngine;
-using Assets.Scripts.Framework.Sound;
 using Newtonsoft.Json;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Component.Blocks;

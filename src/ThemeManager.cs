@@ -1,13 +1,8 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Framework.Services.Ad;
 using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Framework.Services.Analytics;
-using Assets.Scripts.Framework.Services.Configuration;
-using Assets.Scripts.Framework.Services.Notifications;
-using Assets.Scripts.Framework.Services.SocialNetwork;
-using Assets.Scripts.Framework.Services.Storage;
 using Assets.Scripts.Framework.Services.Store;
 using Assets.Scripts.Framework.Services.Theme;
 

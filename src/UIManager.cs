@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Application;
 using Assets.Scripts.Framework.Bridge;
 using Assets.Scripts.Framework.Services;
-using Framework.Services.Local;
+using AudioService = Assets.Scripts.Framework.Services.AudioService;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -194,6 +194,7 @@ namespace Assets.Scripts.Game
 
         public void OnEvent(Event e)
         {
+            TenTenReplay.OnMessageBusEvent(e);
         }
 
         public void GameOver(bool back = false, bool gameOver = false)

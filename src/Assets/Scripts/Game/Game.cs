@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using Assets.Scripts.Framework.Bridge;
-using Assets.Scripts.Framework.Design;
 using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Framework.Services.Facebook;
 using Assets.Scripts.Framework.Services.GameSettings;
@@ -208,6 +207,11 @@ namespace Assets.Scripts.Game
             var boardObject = new GameObject("Board");
             boardObject.transform.parent = gameObject.transform;
             _board = boardObject.AddComponent<Board>();
+
+            if (gameData.CurrentPieces == null)
+            {
+                StartCoroutine(TenTenReplay.NewSession());
+            }
 
             _board.Init(gameData);
             

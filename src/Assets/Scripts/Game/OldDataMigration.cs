@@ -103,6 +103,8 @@ namespace Assets.Scripts.Game
                 {
                     ServiceLocator.GetSettings().SetSetting(SettingsType.SFX, false);
                 }
+
+                PlayerPrefs.DeleteKey("sndEnabled");
             }
 
             if (PlayerPrefs.HasKey("saved.game"))

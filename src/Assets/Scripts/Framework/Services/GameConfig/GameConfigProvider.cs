@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Framework.Services.ABTest;
 using Assets.Scripts.Framework.Util;
+using BrasaBex.Lib.File;
 
 namespace Assets.Scripts.Framework.Services.GameConfig
 {
@@ -49,6 +50,7 @@ namespace Assets.Scripts.Framework.Services.GameConfig
 
         public void Awake()
         {
+            GetDefaults();
         }
 
         public void Start()

@@ -1,7 +1,5 @@
 using System;
-using Assets.Scripts.Framework.Services.Heart;
 using Assets.Scripts.Framework.Util;
-using Assets.Scripts.Framework.Util.TimeExt;
 using UnityEngine;
 using System.Collections.Generic;
 

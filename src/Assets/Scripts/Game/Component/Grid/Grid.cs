@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Framework.Services;
+using AudioService = Assets.Scripts.Framework.Services.AudioService;
 using Assets.Scripts.Framework.Util;
 using Assets.Scripts.Game.Component.Blocks;
 using Assets.Scripts.Game.Component.MBus;

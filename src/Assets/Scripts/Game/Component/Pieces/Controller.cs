@@ -1,5 +1,6 @@
 using Assets.Scripts.Framework.Bridge;
 using Assets.Scripts.Framework.Services;
+using AudioService = Assets.Scripts.Framework.Services.AudioService;
 using UnityEngine;
 using System.Collections.Generic;
 

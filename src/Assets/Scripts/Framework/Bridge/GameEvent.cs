@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Framework.Bridge
+{
+    public enum GameEvent
+    {
+        GameStarted,
+        ScoreUpdate,
+        GameLost,
+        DisableUI
+    }
+}

@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Framework.Services.ABTest
+{
+    public interface ABTestService
+    {
+        bool ContainsValueFor(string key);
+    }
+}

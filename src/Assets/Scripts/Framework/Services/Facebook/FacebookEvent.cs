@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Framework.Services.Facebook
+{
+    public enum FacebookEvent
+    {
+        LOGGED_IN,
+        SCORE_UPDATE
+    }
+}

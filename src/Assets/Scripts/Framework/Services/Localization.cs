@@ -1,0 +1,7 @@
+namespace Assets.Scripts.Framework.Services
+{
+    public interface Localization
+    {
+        string GetString(string key);
+    }
+}

@@ -1,0 +1,14 @@
+namespace Assets.Scripts.Game.Component.MBus
+{
+    public enum Topic
+    {
+        BlockHit,
+        BlockKill,
+        BlockPlace,
+        BlocksPlace,
+        DestroyLine,
+        PieceTrayNew,
+        PieceTrayRemove,
+        ScoreUpdate
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrasaBex
+{
+	public enum EventType
+	{
+		EVENT,
+		INSTALL,
+		LOGIN,
+		REVENUE
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace BrasaBex.Lib
+{
+	public static class Util
+	{
+		public static long GetTime()
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Tests
+{
+    // Runs the player (example/) or the local server (stubs/Server) as the README does.
+    public static class Run
+    {
+        public static string NewData()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        public static string Player(string data, string commands, Dictionary<string, string> env = null)
+        {
+            var p = Start("Player.dll", "--data " + data, env);
+            p.StandardInput.Write(commands.Replace("\r", "") + "\nquit\n");
+            p.StandardInput.Close();
+            var output = p.StandardOutput.ReadToEndAsync();
+            var error = p.StandardError.ReadToEndAsync();
+            if (!p.WaitForExit(120000))
+            {
+                p.Kill(true);
+            }
+            return output.Result + error.Result;
+        }
+
+        public static Process Server(string root, string log, out int port)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            var p = Start("Server.dll", "--port " + port + " --root " + root + " --log " + log, null);
+            p.StandardOutput.ReadLine();
+            return p;
+        }
+
+        private static Process Start(string dll, string args, Dictionary<string, string> env)
+        {
+            var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet",
+                Path.Combine(AppContext.BaseDirectory, dll) + " " + args)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppContext.BaseDirectory
+            };
+            info.Environment.Remove("http_proxy");
+            if (env != null)
+            {
+                foreach (var pair in env)
+                {
+                    info.Environment[pair.Key] = pair.Value;
+                }
+            }
+            return Process.Start(info);
+        }
+    }
+}
