@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Component.Pieces;
 using UnityEngine;
@@ -41,7 +42,11 @@ public static class Program
         switch (words[0])
         {
             case "frames":
-                Frames(int.Parse(words[1]));
+                for (int i = int.Parse(words[1]); i > 0; i--)
+                {
+                    Engine.Frame();
+                    Thread.Sleep(1000 / 60);
+                }
                 break;
             case "click":
                 var button = (Button)Field(words[1]);
