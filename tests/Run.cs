@@ -17,6 +17,26 @@ namespace Tests
             return dir;
         }
 
+        private static readonly object DataLock = new object();
+
+        // Runs in-process game code (DictionaryFile, PlayerPrefs...) against the data folder of a test.
+        public static void InData(string data, Action action)
+        {
+            lock (DataLock)
+            {
+                var old = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+                Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", old);
+                }
+            }
+        }
+
         public static string Player(string data, string commands, Dictionary<string, string> env = null)
         {
             var p = Start("Player.dll", "--data " + data, env);
