@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.Component.Pieces;
 using UnityEngine;
@@ -105,13 +106,15 @@ public static class Program
         }
     }
 
-    // The value of Type.Field on the live component of that type, e.g. MainMenuPanel.PlayButton.
+    // The value of Type.Field on the live component of that type, e.g. MainMenuPanel.PlayButton,
+    // or of Object.Field on the live component of the object of that name, e.g. ThemeSelectorNIGHT.Button.
     private static object Field(string name)
     {
         var parts = name.Split('.');
-        var type = typeof(Game).Assembly.GetTypes().First(t => t.Name == parts[0]);
-        var live = UnityEngine.Object.FindObjectOfType(type);
-        return live == null ? null : type.GetField(parts[1]).GetValue(live);
+        var type = typeof(Game).Assembly.GetTypes().FirstOrDefault(t => t.Name == parts[0]);
+        var live = type != null ? UnityEngine.Object.FindObjectOfType(type)
+            : UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.name == parts[0] && m.GetType().GetField(parts[1]) != null);
+        return live == null ? null : live.GetType().GetField(parts[1]).GetValue(live);
     }
 
     private static void Pointer(GameObject target, string kind)
@@ -210,18 +213,38 @@ public static class Program
             {
                 Console.WriteLine("tray " + i + ": " + (pieces[i] == null ? "empty" : Shape(pieces[i].GetPieceData())));
             }
+            Console.WriteLine("sprites: board " + grid.GetGridBlocks()[0][0].GetComponent<SpriteRenderer>().sprite.name + "  blocks "
+                + string.Join(" ", pieces.Where(p => p != null).Select(p => p.GetBlocks()[0].GetComponent<SpriteRenderer>().sprite.name)));
         }
 
         var gameOver = GameOverPanel.Instance;
         Console.WriteLine("game over panel: " + gameOver.isShown + " (" + gameOver.currentType + ", score " + gameOver.ScoreLabel.text
-            + (gameOver.ReasonLabel.gameObject.activeSelf ? ", " + gameOver.ReasonLabel.text : "") + ")  themes: " + ThemeBrowser.Instance.isShown
+            + (gameOver.ReasonLabel.gameObject.activeSelf ? ", " + gameOver.ReasonLabel.text : "") + ")  themes: " + ThemeBrowser.Instance.isShown + " (height " + ThemeBrowser.Instance.ThemeBrowserPanel.sizeDelta.y + ")"
             + "  remove ads: " + BuyLivesPanel.Instance.isShown + "  popup: " + PopupPanel.Instance.Container.activeSelf);
         Console.WriteLine("settings: " + ui.SettingsContainer.activeInHierarchy + "  friends: " + ui.FriendsContainer.activeInHierarchy
-            + "  trash: " + TrashUI.Instance.TrashContainer.activeSelf + "  promo: " + PromoManager.Instance.isShown
+            + "  trash: " + TrashUI.Instance.TrashContainer.activeSelf + " (count " + TrashUI.Instance.TrashButton.GetComponent<Animator>().GetInteger("Count")
+            + ", play " + TrashUI.Instance.PlayImage.gameObject.activeSelf + ", video " + TrashUI.Instance.VideoPlaceHolder.gameObject.activeSelf + ")  promo: " + PromoManager.Instance.isShown
             + "  credits: " + ui.creditsPanel.gameObject.activeSelf + "  share picture: " + SharePicturePanel.Instance.Container.activeSelf
-            + "  share gif: " + ShareGifPanel.Instance.Container.activeSelf);
+            + Preview(SharePicturePanel.Instance.Preview) + "  share gif: " + ShareGifPanel.Instance.Container.activeSelf
+            + (ShareGifPanel.Instance.Container.activeSelf ? " " + ShareGifPanel.Instance.PercentageText.text : "") + Preview(ShareGifPanel.Instance.Preview));
+        Console.WriteLine("friends list: " + string.Join(", ", FriendsPanel.Instance.FriendsGrid.GetComponentsInChildren<FriendScoreItem>()
+            .Select(f => f.NameLabel.text + " " + f.ScoreLabel.text + (f.Picture.gameObject.activeSelf ? " (picture " + f.Picture.sprite.texture.width + "x" + f.Picture.sprite.texture.height + ")" : ""))));
+        Console.WriteLine("theme: " + ServiceLocator.GetThemeService().GetCurrentTheme() + "  background: " + (Color32)Camera.main.backgroundColor
+            + "  popup background: " + (Color32)GameOverPanel.Instance.BackGround.color + "  theme icon: " + MainMenuPanel.Instance.ThemeIcon.sprite?.name);
+        Console.WriteLine("theme selectors: " + string.Join(", ", ThemeBrowser.Instance.ThemeSelectors
+            .Select(s => s.Theme + (s.UseLabel.gameObject.activeSelf ? " Use" : " Buy " + s.PriceLabel.text))));
+        Console.WriteLine("sound off icon: settings " + SettingsPanel.Instance.SFX_disabledIcon.gameObject.activeSelf + "  pause " + gameOver.SFX_disabledIcon.gameObject.activeSelf
+            + "  credits text y " + ui.creditsPanel.label.transform.localPosition.y.ToString("0") + "  credits alpha " + ui.creditsPanel.Background.color.a.ToString("0.00"));
         Console.WriteLine("popup text: " + PopupPanel.Instance.MessageLabel.text);
         Console.WriteLine("remove ads label: " + BuyLivesPanel.Instance.LivesLabel.text);
+    }
+
+    // The texture a share panel shows: its size and which texture object it is.
+    private static string Preview(RawImage image)
+    {
+        var texture = image.texture;
+        return texture == null ? "" : " (preview " + texture.width + "x" + texture.height + " #"
+            + System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(texture) + ")";
     }
 
     private static char Cell(BlockType type)

@@ -197,8 +197,11 @@ public class GameOverPanel : PopupRoot {
         if (type == GameOverPanelType.OVER) {
             TrashUI.Instance.SetState(TrashUI.TrashUIState.GameOver);
 #region share
-            ShareGifPanel.Instance.ClearCache();
-            SharePicturePanel.Instance.ClearCache();
+            if (score > -1)
+            {
+                ShareGifPanel.Instance.ClearCache();
+                SharePicturePanel.Instance.ClearCache();
+            }
 #endregion
             ResumeButton.gameObject.SetActive(false);
             SFXButton.gameObject.SetActive(false);

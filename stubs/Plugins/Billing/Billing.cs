@@ -1,4 +1,4 @@
-// Stand-in for the in-app billing SDK: lists the products of a small catalog and refuses every purchase unless a test sets Paid.
+// Stand-in for the in-app billing SDK: lists the products of a small catalog (none when env BILLING_OFFLINE=1) and refuses every purchase unless a test sets Paid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,6 +33,10 @@ public static class Billing
 
     public static List<Product> GetProducts()
     {
+        if (Environment.GetEnvironmentVariable("BILLING_OFFLINE") == "1")
+        {
+            return new List<Product>();
+        }
         return new List<Product>(Catalog);
     }
 

@@ -9,8 +9,6 @@ namespace Assets.Scripts.Game
     // Creates what the main scene holds: the camera, the UI template, the theme canvases and the Game object.
     public static class MainScene
     {
-        private static readonly Sprite BlankSprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-
         public static Game Build()
         {
             var cameraObject = new GameObject("Main Camera");
@@ -105,6 +103,7 @@ namespace Assets.Scripts.Game
             trash.TrashButton.gameObject.AddComponent<TrashButton>();
             trash.TrashButton.gameObject.AddComponent<Animator>();
             Fill(trash, trash.TrashButton.transform);
+            trash.PlayImage.gameObject.SetActive(false);
 
             var promo = Popup<PromoManager>(c);
             promo.MainMenuPromoButton = Blank<Button>(Child(ui.MainMenuContainer.transform, "PromoButtonHolder").transform, "MainMenuPromoButton");
@@ -172,7 +171,7 @@ namespace Assets.Scripts.Game
         }
 
         // Fills each still-null public object field (and array element) of the component with a blank child of
-        // parent, the component's Container when parent is null; Sprite fields get a blank sprite.
+        // parent, the component's Container when parent is null; Sprite fields get a blank sprite named after the field.
         private static void Fill(UnityEngine.Component component, Transform parent)
         {
             parent = parent ?? ((PopupRoot)component).Container.transform;
@@ -181,7 +180,9 @@ namespace Assets.Scripts.Game
                 var type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
                 if (type == typeof(Sprite) && field.GetValue(component) == null)
                 {
-                    field.SetValue(component, BlankSprite);
+                    var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+                    sprite.name = field.Name;
+                    field.SetValue(component, sprite);
                 }
                 else if (type == typeof(GameObject) || typeof(UnityEngine.Component).IsAssignableFrom(type))
                 {
