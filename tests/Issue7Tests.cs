@@ -75,7 +75,7 @@ namespace Tests
         {
             var data = Run.NewData();
 
-            var output = Run.Player(data, Login + "menu PLAY\nframes 30\ndrag 0 0 0\nkey escape\nframes 30\nclick GameOverPanel.BackButton\nframes 30\nstate");
+            var output = Run.Player(data, Login + "menu PLAY\nframes 30\ndrag 0 4 4\nkey escape\nframes 30\nclick GameOverPanel.BackButton\nframes 30\nstate");
 
             var best = Best(output);
             Assert.NotEqual("0", best);
