@@ -91,7 +91,7 @@ public class GIFGenerator
         string error = null;
         try
         {
-            image.SaveAsGif(FilePath);
+            image.SaveAsGif(FilePath, new GifEncoder { ColorTableMode = GifColorTableMode.Local });
         }
         catch (Exception e)
         {

@@ -81,6 +81,29 @@ namespace Tests
         }
 
         [Fact]
+        public void LongReplayGifKeepsItsColours()
+        {
+            var path = Path.Combine(Run.NewData(), "replay.gif");
+            var gif = new GIFGenerator(path, 200, GIFGenerator.GIFRepeat.REPEAT);
+            for (int i = 0; i < 60; i++)
+            {
+                var texture = new UnityEngine.Texture2D(505, 405);
+                texture.SetPixels32(Enumerable.Repeat(new UnityEngine.Color32(40, 120, 200, 255), 505 * 405).ToArray());
+                gif.AddFrame(texture, 200);
+            }
+            var finish = gif.Finish(p => { }, (error, result) => Assert.False(error, result));
+            while (finish.MoveNext())
+            {
+            }
+
+            using (var image = Image.Load<SixLabors.ImageSharp.PixelFormats.Rgba32>(path))
+            {
+                Assert.Equal(60, image.Frames.Count);
+                Assert.Equal(new SixLabors.ImageSharp.PixelFormats.Rgba32(40, 120, 200, 255), image.Frames[59][250, 200]);
+            }
+        }
+
+        [Fact]
         public void CloseWhileRecordingCancelsTheGif()
         {
             var data = Run.NewData();
