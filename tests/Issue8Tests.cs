@@ -98,13 +98,14 @@ namespace Tests
                 Directory.CreateDirectory(logDir);
             });
 
-            var output = Served(data, logDir, out var events, "frames 30\npause\nframes 120\nresume\nframes 30")[0];
+            var output = Served(data, logDir, out var events, "frames 30\npause\nframes 120\nresume\nframes 30\npause")[0];
             opener.Wait();
 
             var paused = output.IndexOf("> pause", StringComparison.Ordinal);
             Assert.InRange(output.IndexOf("[GA] Sending failed, 2 events kept", StringComparison.Ordinal), 0, paused);
             Assert.Equal(new[] {"i", "l"}, events.Select(Name));
             Assert.All(events, e => Assert.Equal("1", e["s"]["i"].ToString()));
+            Assert.DoesNotContain("NullReferenceException", output);
         }
 
         [Theory]

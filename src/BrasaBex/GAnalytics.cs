@@ -264,8 +264,11 @@ namespace BrasaBex
 
         void KillBuffer()
         {
-            m_buffer.Persist();
-            m_buffer = null;
+            if (m_buffer != null)
+            {
+                m_buffer.Persist();
+                m_buffer = null;
+            }
         }
 		
 		void InitAdapter()
