@@ -8,7 +8,7 @@ using Assets.Scripts.Game.Component.Grid;
 using Assets.Scripts.Game.Component.MBus;
 using BrasaBex.Lib.File;
 using Xunit;
-using static Tests.Issue4Tests;
+using static Tests.MigrationTests;
 
 namespace Tests
 {

@@ -40,7 +40,7 @@ namespace UnityEngine
 {
     public static class Social
     {
-        public static ISocialPlatform Active { get; set; } = new LocalPlatform();
+        public static ISocialPlatform Active { get; set; }
 
         public static ILocalUser localUser
         {
@@ -60,41 +60,6 @@ namespace UnityEngine
         public static void ShowLeaderboardUI()
         {
             Active.ShowLeaderboardUI();
-        }
-
-        // The platform in use until a plugin sets another: a local user that signs in at once.
-        private sealed class LocalPlatform : ISocialPlatform, ILocalUser
-        {
-            public ILocalUser localUser => this;
-            public bool authenticated { get; private set; }
-            public string userName => "Local User";
-            public string id => "0";
-
-            public void Authenticate(Action<bool> callback)
-            {
-                Authenticate(this, callback);
-            }
-
-            public void Authenticate(ILocalUser user, Action<bool> callback)
-            {
-                authenticated = true;
-                callback?.Invoke(true);
-            }
-
-            public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-            {
-                callback?.Invoke(true);
-            }
-
-            public void ReportScore(long score, string board, Action<bool> callback)
-            {
-                callback?.Invoke(true);
-            }
-
-            public void ShowLeaderboardUI()
-            {
-                Console.WriteLine("ShowLeaderboardUI");
-            }
         }
     }
 }

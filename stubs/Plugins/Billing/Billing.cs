@@ -1,6 +1,7 @@
 // Stand-in for the in-app billing SDK: lists the products of a small catalog (none when env BILLING_OFFLINE=1) and refuses every purchase unless a test sets Paid.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 
 public static class Billing
@@ -40,9 +41,10 @@ public static class Billing
         return new List<Product>(Catalog);
     }
 
+    // Answers on the next frame, as a store's purchase dialog does.
     public static void Purchase(string productId, Action<bool> callback)
     {
         Debug.Log("Billing: purchase " + productId + (Paid ? " paid" : " refused"));
-        callback(Paid);
+        SynchronizationContext.Current.Post(state => callback(Paid), null);
     }
 }

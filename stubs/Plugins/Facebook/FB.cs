@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK: signs in a local user with the permissions asked and answers the Graph paths the game uses.
+// Stand-in for the Facebook SDK: signs in a local user with the permissions asked and answers the Graph paths the game uses;
+// the friends who play are read from facebook_friends.json in the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,15 +12,6 @@ namespace Facebook
     public static class FB
     {
         private const string LocalUserName = "Local Player";
-
-        // Friends who play, with their scores.
-        private static readonly object[][] Friends =
-        {
-            new object[] {"1001", "Anna Berg", 3400L},
-            new object[] {"1002", "Mary Ann Smith", 2100L},
-            new object[] {"1003", "Tom Kowalski", 950L},
-            new object[] {"1004", "Cher", 7200L}
-        };
 
         private static string[] _granted = new string[0];
 
@@ -81,7 +73,8 @@ namespace Facebook
             }
             else if (path == "/app/scores")
             {
-                var scores = Friends.Select(f => new {id = (string) f[0], name = (string) f[1], score = (long) f[2]}).ToList();
+                var friends = Path.Combine(Application.persistentDataPath, "facebook_friends.json");
+                var scores = JsonConvert.DeserializeAnonymousType(File.Exists(friends) ? File.ReadAllText(friends) : "[]", new[] {new {id = "", name = "", score = 0L}}).ToList();
                 if (File.Exists(ScoreFile()))
                 {
                     scores.Add(new {id = UserId, name = LocalUserName, score = MyScore()});

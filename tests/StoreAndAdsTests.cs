@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue6Tests
+    public class StoreAndAdsTests
     {
         // Holes at x == y and x == y + 5 (mod 10): no two touch, no line is one block short.
         // Tray: a 1x1 that fits a hole, then a 2x2 that fits nowhere.
@@ -140,7 +140,9 @@ namespace Tests
                         {Service.GameConfig, new GameConfigProvider()},
                         {Service.Store, new StoreProvider()}
                     });
+                    UnityEngine.Engine.Install();
                     ServiceLocator.GetStore().PurchaseItem(StoreItemType.REMOVE_ADS, () => bought = true, () => { });
+                    UnityEngine.Engine.Frame();
                     ServiceLocator.Destroy();
                 }
                 finally

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     // Issue 3: the game started by the start code and played through in the player.
-    public class Issue3Tests
+    public class PlayTests
     {
         private const string Empty = "  ..........\n";
         private static readonly string One = "1" + new string('0', 24);

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     // Issue 4: the earlier version's PlayerPrefs carried over on the first start.
-    public class Issue4Tests
+    public class MigrationTests
     {
         internal static readonly string One = "1" + new string('0', 24);
         internal static readonly string Square = "1100011000" + new string('0', 15);

@@ -8,12 +8,13 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue7Tests
+    public class SocialTests
     {
         private const string Login = "click MainMenuPanel.FacebookButton\nframes 30\nstate\n";
 
         private static readonly Lazy<string> LoggedIn = new Lazy<string>(() =>
-            Run.Player(Run.NewData(), Login + "click MainMenuPanel.FacebookButton\nframes 30\nstate\nclick MainMenuPanel.FacebookButton\nframes 30\nstate"));
+            Run.Player(Seeded("facebook_friends.json", "[{\"id\":\"1001\",\"name\":\"Anna Berg\",\"score\":3400},{\"id\":\"1002\",\"name\":\"Mary Ann Smith\",\"score\":2100},"
+                + "{\"id\":\"1003\",\"name\":\"Tom Kowalski\",\"score\":950},{\"id\":\"1004\",\"name\":\"Cher\",\"score\":7200}]"), Login + "click MainMenuPanel.FacebookButton\nframes 30\nstate\nclick MainMenuPanel.FacebookButton\nframes 30\nstate"));
 
         private static string Seeded(string file, string json)
         {

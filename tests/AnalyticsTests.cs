@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue8Tests
+    public class AnalyticsTests
     {
         // A checkerboard where the 1x1 piece fits and the 2x2 piece never does: one move ends the game.
         private static string Seeded()
@@ -59,7 +59,7 @@ namespace Tests
             Assert.Equal(new[]
             {
                 "i", "l", "c game start", "c game gameover", "c ad_install show", "c game start", "c game restart", "c game paused",
-                "c game backtoMenu", "c ad_install show", "c social connect", "c storeFunnel fail", "c storeFunnel hit",
+                "c game backtoMenu", "c ad_install show", "c social connect", "c storeFunnel hit", "c storeFunnel fail",
                 "l", "c game start" // the next start: no install; the game left by the back button goes on
             }, events.Select(Name));
             Assert.All(events, e => Assert.Equal("t u a e s d p", string.Join(" ", e.Properties().Select(p => p.Name))));

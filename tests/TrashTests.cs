@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue11Tests
+    public class TrashTests
     {
         private static string TrashData(int trashCan)
         {

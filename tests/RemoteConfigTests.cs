@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue9Tests
+    public class RemoteConfigTests
     {
         private const string Promo = "\"promoVersion\": 3, \"promoAndroidURL\": \"http://promo.example/page\", "
             + "\"promoIconURL\": \"http://promo.example/img/icon.png\", \"promoPictureURL\": \"http://promo.example/img/picture.png\"";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue12Tests
+    public class SettingsTests
     {
         private static string[] Matches(string output, string pattern)
         {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue10Tests
+    public class SharingTests
     {
         // A board with every third cell empty and a tray of a 1x1 and a 3x3: the 1x1 goes to (0,0), then nothing fits.
         private static string NearlyFullBoard()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue5Tests
+    public class ThemeTests
     {
         private const string Locked = "AUTUMN Buy $1.99, BLACK Buy $1.99, GARRAGE Buy $1.99, ICE Buy $1.99, PURPLE Buy $1.99, SUMMER Buy $1.99";
         private const string DayBackground = "background: RGBA(244, 241, 234, 255)  popup background: RGBA(244, 241, 234, 240)";
@@ -75,7 +75,9 @@ namespace Tests
                         {Service.GameConfig, new GameConfigProvider()},
                         {Service.Store, new StoreProvider()}
                     });
+                    UnityEngine.Engine.Install();
                     ServiceLocator.GetStore().PurchaseItem(StoreItemType.THEME_ICE, () => { }, () => { });
+                    UnityEngine.Engine.Frame();
                     ServiceLocator.Destroy();
                 }
                 finally
