@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using Assets.Scripts.Framework.Services;
+using Assets.Scripts.Framework.Services.GameConfig;
+using Assets.Scripts.Framework.Services.Store;
 
 namespace Tests
 {
@@ -35,6 +38,34 @@ namespace Tests
                     Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", old);
                 }
             }
+        }
+
+        // Buys in the store in-process; the billing stand-in answers paid only here, in test code.
+        public static bool Buy(string data, StoreItemType type, bool paid)
+        {
+            var bought = false;
+            InData(data, () =>
+            {
+                Billing.Paid = paid;
+                try
+                {
+                    ServiceLocator.Boot(new Dictionary<Service, Provider>
+                    {
+                        {Service.DB, new FilePersistence()},
+                        {Service.GameConfig, new GameConfigProvider()},
+                        {Service.Store, new StoreProvider()}
+                    });
+                    UnityEngine.Engine.Install();
+                    ServiceLocator.GetStore().PurchaseItem(type, () => bought = true, () => { });
+                    UnityEngine.Engine.Frame();
+                    ServiceLocator.Destroy();
+                }
+                finally
+                {
+                    Billing.Paid = false;
+                }
+            });
+            return bought;
         }
 
         public static string Player(string data, string commands, Dictionary<string, string> env = null)

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Assets.Scripts.Framework.Services;
-using Assets.Scripts.Framework.Services.GameConfig;
 using Assets.Scripts.Framework.Services.Store;
 using Newtonsoft.Json;
 using Xunit;
@@ -128,28 +126,7 @@ namespace Tests
         public void OnlyABoughtRemoveAdsTurnsTheAdsOff(bool paid)
         {
             var data = Run.NewData();
-            var bought = false;
-            Run.InData(data, () =>
-            {
-                Billing.Paid = paid;
-                try
-                {
-                    ServiceLocator.Boot(new Dictionary<Service, Provider>
-                    {
-                        {Service.DB, new FilePersistence()},
-                        {Service.GameConfig, new GameConfigProvider()},
-                        {Service.Store, new StoreProvider()}
-                    });
-                    UnityEngine.Engine.Install();
-                    ServiceLocator.GetStore().PurchaseItem(StoreItemType.REMOVE_ADS, () => bought = true, () => { });
-                    UnityEngine.Engine.Frame();
-                    ServiceLocator.Destroy();
-                }
-                finally
-                {
-                    Billing.Paid = false;
-                }
-            });
+            var bought = Run.Buy(data, StoreItemType.REMOVE_ADS, paid);
 
             var output = Run.Player(data, "click MainMenuPanel.RemoveAdsButton\nclick MainMenuPanel.PlayButton\nframes 2");
 

@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Framework.Services;
-using Assets.Scripts.Framework.Services.GameConfig;
 using Assets.Scripts.Framework.Services.Store;
 using BrasaBex.Lib.File;
 using Xunit;
@@ -64,27 +61,7 @@ namespace Tests
         public void ABoughtThemeIsAvailable()
         {
             var data = Run.NewData();
-            Run.InData(data, () =>
-            {
-                Billing.Paid = true;
-                try
-                {
-                    ServiceLocator.Boot(new Dictionary<Service, Provider>
-                    {
-                        {Service.DB, new FilePersistence()},
-                        {Service.GameConfig, new GameConfigProvider()},
-                        {Service.Store, new StoreProvider()}
-                    });
-                    UnityEngine.Engine.Install();
-                    ServiceLocator.GetStore().PurchaseItem(StoreItemType.THEME_ICE, () => { }, () => { });
-                    UnityEngine.Engine.Frame();
-                    ServiceLocator.Destroy();
-                }
-                finally
-                {
-                    Billing.Paid = false;
-                }
-            });
+            Run.Buy(data, StoreItemType.THEME_ICE, true);
 
             var output = Run.Player(data, "click MainMenuPanel.ThemeButton\nframes 30\nstate\nclick ThemeSelectorICE.Button\nframes 30\nstate");
 
