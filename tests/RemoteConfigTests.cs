@@ -102,6 +102,17 @@ namespace Tests
         }
 
         [Fact]
+        public void PromoImagesThatFailToDownloadAreNeitherShownNorKept()
+        {
+            var data = Run.NewData();
+            var output = Served(data, Promo, false, "frames 60\nclick PromoManager.MainMenuPromoButton\nframes 30\nstate");
+
+            Assert.Contains("refused: PromoManager.MainMenuPromoButton is not shown", output);
+            var prefs = Path.Combine(data, "PlayerPrefs.json");
+            Assert.DoesNotContain("promoIcon", File.Exists(prefs) ? File.ReadAllText(prefs) : "");
+        }
+
+        [Fact]
         public void WithoutTheServerNoPopupNoPromoNoCrash()
         {
             var output = Run.Player(Run.NewData(), "frames 60\nstate\nclick PromoManager.MainMenuPromoButton\nclick MainMenuPanel.PlayButton\nstate");

@@ -92,13 +92,13 @@ namespace Assets.Scripts.Framework.Services.GameConfig
                 {
                     if (_defaultsTypes[poi.Key] == typeof(int))
                     {
-                        var val = GetInt(poi.Key);
+                        var val = ServiceLocator.GetABTest().GetInt(poi.Key);
                         temp[poi.Key] = val;
                         _persist.SetInt(poi.Key, val, false);
                     } 
                     else if (_defaultsTypes[poi.Key] == typeof(string))
                     {
-                        var val = GetString(poi.Key);
+                        var val = ServiceLocator.GetABTest().GetString(poi.Key);
                         temp[poi.Key] = val;
                         _persist.SetString(poi.Key, val, false);
                     }
