@@ -66,8 +66,7 @@ public static class GA
 		
 		if (string.IsNullOrEmpty(config.IDFA))
 		{
-		    Debug.LogError("[GA, Config] Config does not provide an IDFA/GAID, device identifier will not be available on DB.");
-		    return false;
+		    Debug.LogWarning("[GA, Config] Config does not provide an IDFA/GAID, device identifier will not be available on DB.");
 		}
 		
 		if (string.IsNullOrEmpty(config.ApplicationVersion))

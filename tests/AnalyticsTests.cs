@@ -125,27 +125,42 @@ namespace Tests
             Assert.Equal(index, got);
         }
 
-        [Theory]
-        [InlineData("", "user", "idfa", "34", "an application identifier")]
-        [InlineData("app", "", "idfa", "34", "a unique user identifier")]
-        [InlineData("app", "user", null, "34", "an IDFA/GAID")]
-        [InlineData("app", "user", "idfa", "", "an Application Version")]
-        public void GaRefusesAConfigWithoutAnIdAUserAnIdfaOrAVersion(string app, string user, string idfa, string version, string reason)
+        // Runs GA.Init in-process and returns what it logged.
+        private static string Init(string app, string user, string idfa, string version)
         {
             var output = new StringWriter();
             var old = Console.Out;
             Console.SetOut(output);
             try
             {
-                GA.Init(new GAConfig().SetApplicationId(app).SetUserId(user).SetIDFA(idfa).SetApplicationVersion(version));
+                Run.InData(Run.NewData(), () => GA.Init(new GAConfig().SetApplicationId(app).SetUserId(user).SetIDFA(idfa).SetApplicationVersion(version)));
             }
             finally
             {
                 Console.SetOut(old);
             }
+            return output.ToString();
+        }
 
-            Assert.Contains("does not provide " + reason, output.ToString());
-            Assert.Contains("[GA] Invalid configuration provided.", output.ToString());
+        [Theory]
+        [InlineData("", "user", "idfa", "34", "an application identifier")]
+        [InlineData("app", "", "idfa", "34", "a unique user identifier")]
+        [InlineData("app", "user", "idfa", "", "an Application Version")]
+        public void GaRefusesAConfigWithoutAnIdAUserOrAVersion(string app, string user, string idfa, string version, string reason)
+        {
+            var output = Init(app, user, idfa, version);
+
+            Assert.Contains("does not provide " + reason, output);
+            Assert.Contains("[GA] Invalid configuration provided.", output);
+        }
+
+        [Fact]
+        public void GaTakesAConfigWithoutAnIdfa()
+        {
+            var output = Init("app", "user", "", "34");
+
+            Assert.Contains("does not provide an IDFA/GAID", output);
+            Assert.DoesNotContain("Invalid configuration", output);
         }
 
         [Theory]
@@ -156,12 +171,15 @@ namespace Tests
         public void EventFactoryWritesTheTypeCodeAndItsDetails(EventType type, string code, string keys, string key, string value)
         {
             Event e = null;
+            var payload = new Dictionary<string, string> {{"type", "x"}};
             Run.InData(Run.NewData(), () =>
             {
                 var config = new GAConfig().SetApplicationId("app").SetUserId("user").SetIDFA("idfa").SetApplicationVersion("34")
                     .AddToPayload("level", () => "7");
-                e = EventFactory.CreateEvent(new Session(new DictionaryFile("brasabex_store")), type,
-                    new Dictionary<string, string> {{"type", "x"}}, "game", 25, config);
+                var session = new Session(new DictionaryFile("brasabex_store"));
+                // The caller's dictionary is taken again for a second event and stays as it was.
+                e = EventFactory.CreateEvent(session, type, payload, "game", 25, config);
+                e = EventFactory.CreateEvent(session, type, payload, "game", 25, config);
             });
 
             Assert.Equal(code, e.e);
@@ -170,6 +188,7 @@ namespace Tests
             Assert.Equal("user app", e.u + " " + e.a);
             Assert.Equal("1 0", e.s["i"] + " " + e.s["st"]);
             Assert.Equal("x 7", e.p["type"] + " " + e.p["level"]);
+            Assert.Equal("type", string.Join(" ", payload.Keys));
         }
     }
 }

@@ -18,6 +18,7 @@ namespace BrasaBex
 			anEvent.s = GetSessionDetails(session);
 			anEvent.d = GetEventDetails(type, eventName, amount, config);
 
+            payload = payload == null ? null : new Dictionary<string, string>(payload);
             AddPayloadAdditions(config, payload);
 
             anEvent.p = payload;
@@ -31,7 +32,7 @@ namespace BrasaBex
             {
                 foreach (KeyValuePair<string, Func<string>> keyValue in config.PayloadAdditions)
                 {
-                    payload.Add(keyValue.Key, keyValue.Value());
+                    payload[keyValue.Key] = keyValue.Value();
                 }
             }
         }

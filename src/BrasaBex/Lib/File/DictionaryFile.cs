@@ -221,10 +221,10 @@ namespace BrasaBex.Lib.File
                 writer.WriteLine(content);
                 contentForHash.Append(_fileSalt);
                 signatureWriter.WriteLine(MD5Tool.CalculateMD5Hash(contentForHash.ToString()));
-                System.IO.File.Delete(_filePath);
-                System.IO.File.Delete(_fileSignaturePath);
-                System.IO.File.Copy(_filePath + ".tmp", _filePath);
-                System.IO.File.Copy(_fileSignaturePath + ".tmp", _fileSignaturePath);
+                writer.Close();
+                signatureWriter.Close();
+                System.IO.File.Move(_filePath + ".tmp", _filePath, true);
+                System.IO.File.Move(_fileSignaturePath + ".tmp", _fileSignaturePath, true);
             }
             catch (Exception e)
             {
