@@ -70,7 +70,7 @@ public class GooglePlayServicesProvider : GameService, Provider
             //check highscore
             PlayGamesPlatform.Instance.LoadScores("LEADERBOARD_ID_PLACEHOLDER",LeaderboardStart.PlayerCentered,1,LeaderboardCollection.Public,LeaderboardTimeSpan.AllTime,(data) =>
             {
-                var myScore = data.PlayerScore.value;
+                var myScore = data.PlayerScore == null ? 0 : data.PlayerScore.value;
                 // A remote score replaces the local best only when it is nonzero and higher.
                 if (myScore != 0 && myScore > ServiceLocator.GetHighScore().GetHighScore())
                 {

@@ -77,7 +77,7 @@ public class SettingsPanel : MonoBehaviour
         string subject = Services.ServiceLocator.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_SUBJECT);
         string body =  Services.ServiceLocator.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_BODY);
 
-        Application.OpenURL("mailto:" + Services.ServiceLocator.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_ADRESS) + "?subject=" + subject + "&body=" + body);
+        Application.OpenURL("mailto:" + Services.ServiceLocator.GetLocalization().GetString(Dict.SETTINGS_SUPPORT_MAIL_ADRESS) + "?subject=" + System.Uri.EscapeDataString(subject) + "&body=" + System.Uri.EscapeDataString(body));
     }
 
     void onCreditsClick()

@@ -190,6 +190,7 @@ public class TenTenReplay {
 	}
 	private static IEnumerator CanceledRecording() {
 		if(GIF != null) yield return Game.GetInstance().StartCoroutine(GIF.Cancel());
+		yield return Game.GetInstance().StartCoroutine(TenTenReplayScene.Destroy());
 		yield return Game.GetInstance().StartCoroutine(Destroy());
 		yield return null;
 	}

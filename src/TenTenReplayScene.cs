@@ -211,7 +211,9 @@ public class TenTenReplayScene {
 
 	public static IEnumerator PieceTrayNew(JArray piecesData) {
 		int index = 0;
-		foreach(JArray pieceData in piecesData) {
+		foreach(JToken slot in piecesData) {
+			JArray pieceData = slot as JArray;
+			if(pieceData == null) { index ++; continue; } // An empty slot of the tray.
 			Type type = (Type)pieceData[0].ToObject<int>();
 			int[][] positions = pieceData[1].ToObject<int[][]>();
 			GameObject PieceObject = new GameObject("Replay_PieceTray_" + index);

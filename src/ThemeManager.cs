@@ -154,7 +154,7 @@ public class ThemeManager : MonoBehaviour
 		setButtonColor(ShareGifPanel.Instance.FacebookButton, dict.ShareGIFFacebookButtonUpColor, dict.ShareGIFFacebookButtonDownColor, dict.ShareGIFFacebookButtonDisabledColor);
 		setButtonColor(ShareGifPanel.Instance.TwitterButton, dict.ShareGIFTwitterButtonUpColor, dict.ShareGIFTwitterButtonDownColor, dict.ShareGIFTwitterButtonDisabledColor);
 		setButtonColor(ShareGifPanel.Instance.CloseButton, dict.ShareGIFCloseButtonUpColor, dict.ShareGIFCloseButtonDownColor);
-		setButtonColor(ShareGifPanel.Instance.NativeShareButton, dict.ShareGIFNativeShareButtonUpColor, dict.ShareGIFNativeShareButtonDownColor, dict.SharePictureNativeShareButtonDisabledColor);
+		setButtonColor(ShareGifPanel.Instance.NativeShareButton, dict.ShareGIFNativeShareButtonUpColor, dict.ShareGIFNativeShareButtonDownColor, dict.ShareGIFNativeShareButtonDisabledColor);
 
 		SharePicturePanel.Instance.Background.color = getPopupBgColor();
 		SharePicturePanel.Instance.ContainerBox.color = dict.SharePictureContainerBackgroundColor;		

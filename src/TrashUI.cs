@@ -61,6 +61,14 @@ public class TrashUI : MonoBehaviour
         VideoPlaceHolder.gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        UIBridge.RemoveListener(UIEvent.TrashDrop, OnVideoTrashDrop);
+        UIBridge.RemoveListener(UIEvent.LoadFromSave, OnLoadFromSave);
+        UIBridge.RemoveListener(UIEvent.GameCleanStart, OnCleanStart);
+        ServiceLocator.GetPieceTrashService().RemoveListener(OnPieceTrashUpdated);
+    }
+
     void OnLoadFromSave(Dictionary<string, object> dict)
     {
         isCleanStart = false;

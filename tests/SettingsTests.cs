@@ -41,7 +41,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("btn_Feedback", "mailto:support@example.com?subject=Block Puzzle feedback&body=Hello, ", null)]
+        [InlineData("btn_Feedback", "mailto:support@example.com?subject=Block%20Puzzle%20feedback&body=Hello%2C%20", null)]
         [InlineData("btn_Facebook", "social://page/blockpuzzle", "https://social.example.com/blockpuzzle")]
         [InlineData("btn_Twitter", "microblog://user?screen_name=blockpuzzle", "https://microblog.example.com/blockpuzzle")]
         public void SettingsLinksFromTheStrings(string button, string link, string fallback)

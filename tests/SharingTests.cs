@@ -104,6 +104,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEmptyTraySlotInTheReplayIsSkipped()
+        {
+            var data = Run.NewData();
+            File.WriteAllText(Path.Combine(data, "replay.json"), "[4,[[1,[[0,0]]],null,[1,[[0,0]]]]],[2,[1,[[0,0]]]],");
+
+            var output = Run.Player(data, "menu SHAREGIF\nframes 40\nstate");
+
+            Assert.Matches(@"share gif: True 100% \(preview 505x405", output);
+            Assert.DoesNotContain("InvalidCastException", output);
+        }
+
+        [Fact]
         public void CloseWhileRecordingCancelsTheGif()
         {
             var data = Run.NewData();

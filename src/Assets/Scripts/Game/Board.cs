@@ -320,6 +320,7 @@ namespace Assets.Scripts.Game
             GetMessageBus().Unsubscribe(Topic.ScoreUpdate, this);
             GetMessageBus().Unsubscribe(Topic.PieceTrayNew, this);
             GetMessageBus().Unsubscribe(Topic.PieceTrayRemove, this);
+            UIBridge.RemoveListener(UIEvent.BackClicked, UpdateScoreDBWhenBackClicked);
             if (_grid != null)
             {
                 _grid.Destroy();

@@ -5,6 +5,7 @@ namespace Assets.Scripts.Framework.Services.PieceTrashService
     public interface PieceTrash
     {
         void AddListener(Action<int, int> listener);
+        void RemoveListener(Action<int, int> listener);
         bool HasFreeSpace();
         bool IsVideoAvailable();
         void UseVideo();

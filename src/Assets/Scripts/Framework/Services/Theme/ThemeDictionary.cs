@@ -79,6 +79,7 @@ namespace Assets.Scripts.Framework.Services.Theme
         public Color32 ShareGIFFacebookButtonDisabledColor = White;
         public Color32 ShareGIFFacebookButtonDownColor = White;
         public Color32 ShareGIFFacebookButtonUpColor = White;
+        public Color32 ShareGIFNativeShareButtonDisabledColor = White;
         public Color32 ShareGIFNativeShareButtonDownColor = White;
         public Color32 ShareGIFNativeShareButtonUpColor = White;
         public Color32 ShareGIFPercentageTextColor = Black;

@@ -176,7 +176,7 @@ namespace Assets.Scripts.Game.Component.Pieces
         {
             // GridBlock comparison.
             Block block0 = _blocks[0];
-            var ray = new Ray(block0.GetPosition(), new Vector3(block0.GetPosition().x, block0.GetPosition().y, 100));
+            var ray = new Ray(block0.GetPosition(), Vector3.forward);
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit, 100f))
             {
