@@ -13,7 +13,6 @@ public class FriendScoreItem : MonoBehaviour
         Picture.gameObject.SetActive(false);
         if (texture != null)
         {
-            var width = texture.width;
             Picture.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(1, 1));
             Picture.gameObject.SetActive(true);
         }

@@ -222,13 +222,11 @@ public class PromoManager : PopupRoot
         {
             if (iconsReady && pictureReady)
             {
-                string url = string.Empty;
+                string url = AndroidURL;
 
-                    url = AndroidURL;
+                string pictureUrl = PictureURL;
 
-                string iconUrl = PictureURL;
-
-                if (url != null && url != string.Empty && iconUrl != null && iconUrl != string.Empty)
+                if (url != null && url != string.Empty && pictureUrl != null && pictureUrl != string.Empty)
                 {
                     MainMenuPromoButton.transform.parent.gameObject.SetActive(true);
                 }
@@ -294,9 +292,9 @@ public class PromoManager : PopupRoot
         var width = PlayerPrefs.GetInt(name+"_w");
         var height = PlayerPrefs.GetInt(name+"_h");
         var decodedTexture = System.Convert.FromBase64String(encodedTexture);
-        var EPTSTexture = new Texture2D(width, height);
-        EPTSTexture.LoadImage(decodedTexture);
-        return EPTSTexture;
+        var texture = new Texture2D(width, height);
+        texture.LoadImage(decodedTexture);
+        return texture;
     }
 
     private void loadSavedTextures()

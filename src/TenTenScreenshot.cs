@@ -144,8 +144,6 @@ public class TenTenScreenshot
 
 	public static void AddBlock(Assets.Scripts.Game.Component.Blocks.Type type, int[] position)
 	{
-		var blocks = new List<GameObject>();
-
 		var sprite = ServiceLocator.GetThemeService().GetBlockSprite(type);
 
 		if (GridDictionary.ContainsKey(position[0] + "x" + position[1]))
@@ -159,8 +157,6 @@ public class TenTenScreenshot
 		tileGo.transform.localPosition = new Vector2(position[0], position[1] * (-1));
 		tileGo.transform.localScale = new Vector3(0.9f, 0.9f, 1);
 		GridDictionary[position[0] + "x" + position[1]] = tileGo;
-
-		blocks.Add(tileGo);
 	}
 
 	public static Texture2D GetScreenshot()
@@ -169,12 +165,12 @@ public class TenTenScreenshot
 		Canvas.GetComponent<Canvas>().worldCamera = Cam;
 		Canvas.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
 		Cam.Render();
-		var temp = RenderTexture.active;
+		var currentRT = RenderTexture.active;
 		RenderTexture.active = Render;
-		var temp2D = new Texture2D(Render.width, Render.height, TextureFormat.RGB24, false);
-		temp2D.ReadPixels(new Rect(0, 0, Render.width, Render.height), 0, 0);
-		temp2D.Apply();
-		RenderTexture.active = temp;
-		return temp2D;
+		var texture = new Texture2D(Render.width, Render.height, TextureFormat.RGB24, false);
+		texture.ReadPixels(new Rect(0, 0, Render.width, Render.height), 0, 0);
+		texture.Apply();
+		RenderTexture.active = currentRT;
+		return texture;
 	}
 }

@@ -60,15 +60,15 @@ namespace Assets.Scripts.Framework.Services.GameConfig
         private void GetDefaults()
         {
             var temp = new Dictionary<string, object>();
-            foreach (var poi in _defaults)
+            foreach (var pair in _defaults)
             {
-                if (_defaultsTypes[poi.Key] == typeof(int))
+                if (_defaultsTypes[pair.Key] == typeof(int))
                 {
-                    temp[poi.Key] = _persist.GetInt(poi.Key, (int) poi.Value);
+                    temp[pair.Key] = _persist.GetInt(pair.Key, (int) pair.Value);
                 }
-                else if (_defaultsTypes[poi.Key] == typeof(string))
+                else if (_defaultsTypes[pair.Key] == typeof(string))
                 {
-                    temp[poi.Key] = _persist.GetString(poi.Key, poi.Value.ToString());
+                    temp[pair.Key] = _persist.GetString(pair.Key, pair.Value.ToString());
                 }
             }
             foreach (var i in temp) _defaults[i.Key] = i.Value;
@@ -86,21 +86,21 @@ namespace Assets.Scripts.Framework.Services.GameConfig
             // Changes are gathered in temp first because a Dictionary cannot be changed while it
             // is being enumerated.
             var temp = new Dictionary<string, object>();
-            foreach (var poi in _defaults)
+            foreach (var pair in _defaults)
             {
-                if (ServiceLocator.GetABTest().ContainsValueFor(poi.Key))
+                if (ServiceLocator.GetABTest().ContainsValueFor(pair.Key))
                 {
-                    if (_defaultsTypes[poi.Key] == typeof(int))
+                    if (_defaultsTypes[pair.Key] == typeof(int))
                     {
-                        var val = ServiceLocator.GetABTest().GetInt(poi.Key);
-                        temp[poi.Key] = val;
-                        _persist.SetInt(poi.Key, val, false);
+                        var val = ServiceLocator.GetABTest().GetInt(pair.Key);
+                        temp[pair.Key] = val;
+                        _persist.SetInt(pair.Key, val, false);
                     } 
-                    else if (_defaultsTypes[poi.Key] == typeof(string))
+                    else if (_defaultsTypes[pair.Key] == typeof(string))
                     {
-                        var val = ServiceLocator.GetABTest().GetString(poi.Key);
-                        temp[poi.Key] = val;
-                        _persist.SetString(poi.Key, val, false);
+                        var val = ServiceLocator.GetABTest().GetString(pair.Key);
+                        temp[pair.Key] = val;
+                        _persist.SetString(pair.Key, val, false);
                     }
                 }
             }
