@@ -62,7 +62,7 @@ public class GooglePlayServicesProvider : GameService, Provider
             Debug.Log("Succesfully authenticated with GooglePlay! " + accessToken);
 
             //sync GPGS high score
-            var hs = (int)ServiceLocator.GetHighScore().GetHighScore();
+            var hs = ServiceLocator.GetHighScore().GetHighScore();
             // The local best is posted first, so the leaderboard and achievements catch up with
             // scores made while signed out.
             postScore(hs);

@@ -142,7 +142,7 @@ public class TenTenReplayScene {
 				GameObject piece = new GameObject("Replay_GridBackground_" + cell + "x" + row);
 				piece.AddComponent<SpriteRenderer>().sprite = ServiceLocator.GetThemeService().GetBaseSprite();
 				piece.transform.SetParent(GridBackground.transform);
-				piece.transform.localPosition = new Vector2((float) cell, (float) (row * -1));
+				piece.transform.localPosition = new Vector2(cell, row * -1);
 				piece.transform.localScale = new Vector3(.9f, .9f, -1);
 			}
 		}
@@ -176,7 +176,7 @@ public class TenTenReplayScene {
 			GameObject piece = new GameObject("Replay_Grid_" + position[0] + "x" + position[1]);
 			piece.AddComponent<SpriteRenderer>().sprite = sprite;
 			piece.transform.SetParent(Grid.transform);
-			piece.transform.localPosition = new Vector2((float) position[0], (float) (position[1] * -1));
+			piece.transform.localPosition = new Vector2(position[0], position[1] * -1);
 			piece.transform.localScale = new Vector3(.8f, .8f, 1);
 			GridDictionary[position[0] + "x" + position[1]] = piece;
 			blocks.Add(piece);
@@ -224,7 +224,7 @@ public class TenTenReplayScene {
 				GameObject piece = new GameObject("Replay_PieceTray_" + position[0] + "x" + position[1]);
 				piece.AddComponent<SpriteRenderer>().sprite = sprite;
 				piece.transform.SetParent(PieceObject.transform);
-				piece.transform.localPosition = new Vector2((float) position[0], (float) (position[1] * -1));
+				piece.transform.localPosition = new Vector2(position[0], position[1] * -1);
 				piece.transform.localScale = new Vector3(.9f, .9f, 1);
 
 				size.x = Mathf.Max(size.x, position[0]);

@@ -48,7 +48,7 @@ public class ThemeManager : MonoBehaviour
 
 	private void setColors()
 	{
-		Camera.main.backgroundColor = (Color)ServiceLocator.GetThemeService().GetCurrentDictionary().mainBgColor;
+		Camera.main.backgroundColor = ServiceLocator.GetThemeService().GetCurrentDictionary().mainBgColor;
 	}
 
 	public Color32 getPopupBgColor()
