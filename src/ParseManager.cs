@@ -3,6 +3,7 @@ using Parse;
 using System;
 using System.Threading.Tasks;
 using Assets.Scripts.Framework.Services;
+using Assets.Scripts.Game;
 
 public class ParseManager : MonoBehaviour
 {
@@ -44,12 +45,12 @@ public class ParseManager : MonoBehaviour
                 {
                     INTERSTITIAL_DELAY = interstitialDelay;
                 }
-                if (ParseConfig.CurrentConfig.TryGetValue<int>("activeVersion", out activeVersion) && activeVersion > 34)
+                if (ParseConfig.CurrentConfig.TryGetValue<int>("activeVersion", out activeVersion) && activeVersion > Config.ApplicationVersion)
                 {
                     isIOS = true;
                     displayUpdate = true;
                 }
-                if (ParseConfig.CurrentConfig.TryGetValue<int>("activeAndroidVersion", out activeVersion) && activeVersion > 34)
+                if (ParseConfig.CurrentConfig.TryGetValue<int>("activeAndroidVersion", out activeVersion) && activeVersion > Config.ApplicationVersion)
                 {
                     isAndroid = true;
                     displayUpdate = true;
